@@ -48,10 +48,10 @@ public class Minimap : MonoBehaviour {
 				
 				int bitIndex = (i-2) * 8 + j;
 				
-				// Bits run in columns of 80 cells, y counted downward from 80. Each cell is a 2x2
+				// Bits run in columns of 80 cells, y counted downward from 79. Each cell is a 2x2
 				// texel block in the 160x160 texture.
 				int x = ((int)Mathf.Floor(bitIndex / 80) % 80) + mapOffsetX;
-				int y = 80 - (bitIndex % 80);
+				int y = 79 - (bitIndex % 80);
 				
 				x *= 2;
 				y *= 2;

@@ -5,6 +5,8 @@ using UnityEngine.UI;
 
 public class Player : MonoBehaviour {
 
+	public const int RIGHT = 0, DOWN = 1, LEFT = 2, UP = 3;
+
 	public int id { get; private set; }
 	public bool isMyPlayer { get; private set; }
 
@@ -305,14 +307,14 @@ public class Player : MonoBehaviour {
 			}
 		}
 		
-		Vector2 pos = this.pos;
+		Vector2 drawTarget = this.pos;
 		// During an uncertain death the drawing stays at the death spot while pos keeps moving, so
 		// a revert can snap back.
 		if (isDead && !deathWasCertain) {
-			pos = uncertainDeathPosition;
+			drawTarget = uncertainDeathPosition;
 		}
 		
-		drawPos = Util.LerpT (drawPos, pos, 0.23f);
+		drawPos = Util.LerpT (drawPos, drawTarget, 0.23f);
 
 		transform.position = new Vector2 (drawPos.x, -drawPos.y);
 

@@ -12,6 +12,7 @@ public class Servers : MonoBehaviour
 	private bool donePing;
 	private static bool objectExists = false;
 	public static bool isLatestMobileVersion = true;
+	public string serversJsonUrl = "http://game.example/json/servers.json";
 
 	// MonoBehaviour functions
 	
@@ -30,7 +31,7 @@ public class Servers : MonoBehaviour
 	}
 
 	IEnumerator GetServers() { // fetches server groups from json
-		WWW www = new WWW("http://game.example/json/servers.json");
+		WWW www = new WWW(serversJsonUrl);
 		yield return www;
 		ServersJson serversJson = JsonUtility.FromJson<ServersJson>(www.text);
 		print("serversJson received");

@@ -77,6 +77,7 @@ public class Socket : MonoBehaviour {
 			return; 
 		}
 		print ("server ip is " + ip);
+		lock (socketMessages) socketMessages.Clear(); // events of the last game's socket
 		ws = new WebSocket(ip);
 		ws.OnOpen += (sender, e) => {
 			lock (socketMessages) {
@@ -361,8 +362,7 @@ public class Socket : MonoBehaviour {
 				// points.
 				int blocks = Util.BytesToInt(data[1], data[2], data[3], data[4]);
 				int kills = 0;
-				// Only a length above 5 is checked before reading index 6.
-				if (data.Length > 5) {
+				if (data.Length > 6) {
 					kills = Util.BytesToInt(data[5], data[6]);
 				}
 				scoreText.blocks = blocks;
@@ -404,6 +404,9 @@ public class Socket : MonoBehaviour {
 				// server is ready.
 				Transition.Resume();
 				LoginScreen.serverDidSendReady = true;
+				if (!LocalPlayerMovement.self.didSendSecondReady) {
+					LocalPlayerMovement.self.didSendSecondReady = Socket.Send (SendAction.READY);
+				}
 			}
 			if (data.Length > 7 && action == ReceiveAction.PLAYER_HIT_LINE) { //player hit a line
 

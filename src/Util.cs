@@ -78,6 +78,15 @@ public class Util {
 		return v;
 	}
 
+	/// <summary>
+	/// Leaves a with the smaller and b with the larger x and y of the two.
+	/// </summary>
+	public static void OrderTwoPos (ref Vector2 a, ref Vector2 b) {
+		Vector2 min = new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y));
+		b = new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y));
+		a = min;
+	}
+
 	public static int Mod (int x, int m) {
 		// Result is always in [0, m) for positive m, unlike %: Mod(-1, 5) is 4.
 		return (x%m + m)%m;
