@@ -331,7 +331,7 @@ public class Socket : MonoBehaviour {
 					int y = Util.BytesToInt(data[5], data[6]);
 					player.pos = new Vector2(x, y);
 				}
-				player.Die();
+				player.Die(true);
 			}
 			if ( action == ReceiveAction.CHUNK_OF_BLOCKS ) {
 				BlockManager.self.ParseReceivedChunk(data); //for initial connect
