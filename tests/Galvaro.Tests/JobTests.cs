@@ -40,6 +40,11 @@ public class JobTests {
 		Input.PressKey(KeyCode.Escape);
 		Frames(0.05f);
 		Assert.True(Engine.quitRequested);
+
+		MyDeath.closedBecauseOfDeath = LoginScreen.serverDidSendReady = false;
+		Login();
+		Frames(0.05f);
+		Assert.Equal("Couldn't connect to the server :/", Text("Notification"));
 	}
 
 	[Fact]
