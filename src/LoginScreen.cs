@@ -28,6 +28,7 @@ public class LoginScreen : MonoBehaviour {
 		if(MyDeath.closedBecauseOfDeath || firstStart){
 			firstStart = false;
 			MyDeath.closedBecauseOfDeath = false;
+			serverDidSendReady = false;
 			notifiactionText.text = string.Empty;
 			
 			Ads.ShowAd();

@@ -41,7 +41,10 @@ public class JobTests {
 		Frames(0.05f);
 		Assert.True(Engine.quitRequested);
 
-		MyDeath.closedBecauseOfDeath = LoginScreen.serverDidSendReady = false;
+		MyDeath.closedBecauseOfDeath = LoginScreen.serverDidSendReady = true;
+		Login();
+		Frames(0.05f);
+		Assert.Equal("", Text("Notification"));
 		Login();
 		Frames(0.05f);
 		Assert.Equal("Couldn't connect to the server :/", Text("Notification"));
@@ -220,7 +223,7 @@ public class JobTests {
 		Receive(2, 0, 5, 1, 44, 0, 0, 0);
 		Frames(0.5f);
 		Assert.False(Me.isDead);
-		Assert.Empty(Named("deadpart").Where(p => p.transform.parent == Me.transform));
+		Assert.DoesNotContain(Named("deadpart"), p => p.transform.parent == Me.transform);
 	}
 
 	[Fact]
