@@ -58,7 +58,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy {
 			get { return active && (parentObject == null || parentObject.activeInHierarchy); }
 		}
@@ -109,7 +108,7 @@ namespace UnityEngine {
 	public class Transform : Component {
 		public Vector3 localPosition;
 		public Vector3 localScale = Vector3.one;
-		public Quaternion rotation = Quaternion.identity;
+		public Quaternion rotation;
 
 		public Transform parent {
 			get { return gameObject.parentObject == null ? null : gameObject.parentObject.transform; }
@@ -124,7 +123,6 @@ namespace UnityEngine {
 			get { return parent == null ? localPosition : parent.position + localPosition; }
 			set { localPosition = parent == null ? value : value - parent.position; }
 		}
-		public int childCount { get { return gameObject.children.Count; } }
 		public Transform GetChild(int index) { return gameObject.children[index].transform; }
 	}
 
@@ -287,10 +285,7 @@ namespace UnityEngine {
 			}
 		}
 
-		public static Exception lastError;
-
 		static void LogError(Exception e) {
-			lastError = e;
 			Console.WriteLine("Exception: " + e);
 		}
 

@@ -22,10 +22,6 @@ namespace UnityEngine {
 			floats = new Dictionary<int, float>(source.floats);
 		}
 		public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-		public float GetFloat(int nameID) {
-			float value;
-			return floats.TryGetValue(nameID, out value) ? value : 0;
-		}
 	}
 
 	public class Mesh : Object {
@@ -61,8 +57,8 @@ namespace UnityEngine {
 	/// A pixel outside the texture wraps around, as in the engine's default repeat mode.
 	/// </summary>
 	public class Texture2D : Object {
-		public int width { get; private set; }
-		public int height { get; private set; }
+		int width;
+		int height;
 		Color[] pixels;
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) {

@@ -68,7 +68,6 @@ namespace UnityEngine {
 	/// </summary>
 	public struct Quaternion {
 		public Vector3 eulerAngles;
-		public static Quaternion identity { get { return new Quaternion(); } }
 		public static Quaternion Euler(float x, float y, float z) { return new Quaternion { eulerAngles = new Vector3(x, y, z) }; }
 	}
 
