@@ -58,10 +58,7 @@ public static class Program {
 					Find(arg).GetComponent<InputField>().text = rest;
 					break;
 				case "click":
-					EventTrigger trigger = Find(arg).GetComponent<EventTrigger>();
-					foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp }) {
-						foreach (EventTrigger.Entry entry in trigger.triggers.Where(e => e.eventID == type).ToList()) entry.callback.Invoke(new BaseEventData());
-					}
+					Click(Find(arg));
 					break;
 				case "press":
 					Input.PressKey(Enum.Parse<KeyCode>(arg));
@@ -96,6 +93,16 @@ public static class Program {
 			Console.WriteLine("can't run '" + string.Join(" ", words) + "': " + e.Message);
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// Pointer down and then up on the object's EventTrigger.
+	/// </summary>
+	public static void Click(GameObject go) {
+		EventTrigger trigger = go.GetComponent<EventTrigger>();
+		foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp }) {
+			foreach (EventTrigger.Entry entry in trigger.triggers.Where(e => e.eventID == type).ToList()) entry.callback.Invoke(new BaseEventData());
+		}
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

@@ -48,7 +48,6 @@ namespace WebSocketSharp {
 					socket.ConnectAsync(url, timeout.Token).GetAwaiter().GetResult();
 				}
 			} catch (Exception e) {
-				ReadyState = WebSocketState.Closed;
 				if (OnError != null) OnError(this, new ErrorEventArgs { Message = e.Message });
 				Closed();
 				return;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -60,9 +59,7 @@ public static class Client {
 	}
 
 	public static void Click(string name) {
-		foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp }) {
-			foreach (EventTrigger.Entry e in Find(name).GetComponent<EventTrigger>().triggers.Where(e => e.eventID == type).ToList()) e.callback.Invoke(new BaseEventData());
-		}
+		Program.Click(Find(name));
 	}
 
 	/// <summary>
