@@ -1,4 +1,4 @@
-// One short test a job of ../shared/JOBS.md, through the scenes as the host builds them.
+// One short test a job (J1 to J16), through the scenes as the host builds them.
 using System.Linq;
 using galvaro.servers;
 using UnityEngine;
