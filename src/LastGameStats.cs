@@ -39,7 +39,7 @@ public class LastGameStats : MonoBehaviour {
 				}
 			}
 			if(counter == 1){
-				if(killer == string.Empty && string.IsNullOrEmpty(killer.Trim())){
+				if(killer == string.Empty || string.IsNullOrEmpty(killer.Trim())){
 					counter++;
 				}else{
 					statText.text = "killed by "+WordFilter.Filter(killer);
@@ -66,7 +66,9 @@ public class LastGameStats : MonoBehaviour {
 			}
 			if(counter == 5){
 				if(lbRank <= 0){
-					counter = 0;
+					// No rank to show: the next frame starts the cycle again at 'on #1'.
+					counter = -1;
+					timer = 2;
 				}else{
 					statText.text = "#"+lbRank+" highest rank";
 				}

@@ -26,7 +26,7 @@ public class Minimap : MonoBehaviour {
 		
 		int w = 160;
 		int h = 160;
-		img.sprite = Sprite.Create(tex, new Rect(0, 0, w, h), new Vector2(w/2f, h/2f));
+		img.sprite = Sprite.Create(tex, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
 	}
 	public void PlayerPos(Vector2 pos){
 		float mapSize = BlockManager.mapSize;

@@ -23,10 +23,10 @@ public class Score : MonoBehaviour {
 		text = GetComponent<Text>();
 	}
 	void Update(){
-		// Ceil keeps the displayed value climbing all the way to the integer target instead of
-		// stalling just below it.
-		renderedScore = Mathf.Ceil(Util.LerpT(renderedScore, score, 0.1f));
-		renderedBlocks = Mathf.Ceil(Util.LerpT(renderedBlocks, blocks, 0.1f));
+		// Ceil on the way up and Floor on the way down keep the displayed value moving all the way
+		// to the integer target instead of stalling next to it.
+		renderedScore = score > renderedScore ? Mathf.Ceil(Util.LerpT(renderedScore, score, 0.1f)) : Mathf.Floor(Util.LerpT(renderedScore, score, 0.1f));
+		renderedBlocks = blocks > renderedBlocks ? Mathf.Ceil(Util.LerpT(renderedBlocks, blocks, 0.1f)) : Mathf.Floor(Util.LerpT(renderedBlocks, blocks, 0.1f));
 		
 		// Keeps rank at most totalPlayers: a sent rank can raise the total, otherwise rank is
 		// clamped down, and rank 0 shows the total.

@@ -120,11 +120,11 @@ public class Socket : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		List<SocketMessage> socketMessagesList;
-		// Swapping in a fresh list keeps the lock short, so handlers run without holding it and
-		// can't stall the socket thread.
+		// Copying the list out and clearing it keeps the lock short, so handlers run without
+		// holding it and can't stall the socket thread.
 		lock (socketMessages) {
 			socketMessagesList = socketMessages.ToList();
-			socketMessages = new List<SocketMessage>();
+			socketMessages.Clear();
 		}
 		foreach (SocketMessage socketMessage in socketMessagesList) {
 			if (socketMessage.type == SocketMessage.Types.CONNECT) {

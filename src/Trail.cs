@@ -95,6 +95,7 @@ public class Trail : MonoBehaviour
 			foreach (TrailPart oldPart in trailParts) {
 				oldPart.Remove();
 			}
+			corners = new List<Vector2>();
 		}
 		// Parts are never reused after removal; either the OldTrail or Destroy owns them now.
 		trailParts = new List<TrailPart>();

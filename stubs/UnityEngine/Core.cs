@@ -329,7 +329,8 @@ namespace UnityEngine {
 			if (go != null) toDestroy.Add(go);
 			else if (obj != null) {
 				obj.destroyed = true;
-				((Component)obj).gameObject.components.Remove((Component)obj);
+				Component component = obj as Component;
+				if (component != null) component.gameObject.components.Remove(component);
 			}
 		}
 
