@@ -88,15 +88,14 @@ public class Trail : MonoBehaviour
 			// The fading copy takes over the current parts and corners; a dead player's trail
 			// fades at speed 0.6, others at 2.
 			oldTrails.Add(new OldTrail(trailParts, corners, lineMat, shadowMat, player.isDead ? 0.6f : 2f, causedByUncertainDeath));
-			// A new list is needed because the old one now belongs to the OldTrail and may be
-			// restored later.
-			corners = new List<Vector2>();
 		} else {
 			foreach (TrailPart oldPart in trailParts) {
 				oldPart.Remove();
 			}
-			corners = new List<Vector2>();
 		}
+		// A new list is needed because the old one may now belong to the OldTrail and be
+		// restored later.
+		corners = new List<Vector2>();
 		// Parts are never reused after removal; either the OldTrail or Destroy owns them now.
 		trailParts = new List<TrailPart>();
 	}
