@@ -110,19 +110,19 @@ public class CamControls : MonoBehaviour {
 	public static void DoCamShakeDir(int dir, float amount = 6, bool doRotate = true){
 		Vector2 shakeVector = Vector2.zero;
 		switch(dir){
-			case 0:
+			case Player.RIGHT:
 				shakeVector.x = amount;
 				break;
 				
-			case 1:
+			case Player.DOWN:
 				shakeVector.y = amount;
 				break;
 				
-			case 2:
+			case Player.LEFT:
 				shakeVector.x = -amount;
 				break;
 				
-			case 3:
+			case Player.UP:
 				shakeVector.y = -amount;
 				break;
 		}

@@ -239,16 +239,16 @@ public class Player : MonoBehaviour {
 
 	public void AddPosForDir (float offset) {
 		switch (dir) {
-			case 0:
+			case RIGHT:
 				pos += Vector2.right * offset;
 				break;
-			case 1:
+			case DOWN:
 				pos += Vector2.up * offset;
 				break;
-			case 2:
+			case LEFT:
 				pos -= Vector2.right * offset;
 				break;
-			case 3:
+			case UP:
 				pos -= Vector2.up * offset;
 				break;
 		}
@@ -265,16 +265,16 @@ public class Player : MonoBehaviour {
 				}
 				if (isMyPlayer) {
 					switch (serverDir) { // move serverPos
-						case 0:
+						case RIGHT:
 							serverPos += Vector2.right * offset;
 							break;
-						case 1:
+						case DOWN:
 							serverPos += Vector2.up * offset;
 							break;
-						case 2:
+						case LEFT:
 							serverPos -= Vector2.right * offset;
 							break;
-						case 3:
+						case UP:
 							serverPos -= Vector2.up * offset;
 							break;
 					}
@@ -282,9 +282,9 @@ public class Player : MonoBehaviour {
 					// slow down: 0 lead gives full speed, 5 or more gives half.
 					if (serverDir == dir) { // make client closer to server if client is ahead of server
 						float mDiff = 0f;
-						if (dir == 0 || dir == 2) {
+						if (dir == RIGHT || dir == LEFT) {
 							if (pos.y == serverPos.y) {
-								if (dir == 0) {
+								if (dir == RIGHT) {
 									mDiff = pos.x - serverPos.x;
 								} else {
 									mDiff = serverPos.x - pos.x;
@@ -292,7 +292,7 @@ public class Player : MonoBehaviour {
 							}
 						} else {
 							if (pos.x == serverPos.x) {
-								if (dir == 1) {
+								if (dir == DOWN) {
 									mDiff = pos.y - serverPos.y;
 								} else {
 									mDiff = serverPos.y - pos.y;
@@ -367,13 +367,13 @@ public class Player : MonoBehaviour {
 			Minimap.self.PlayerPos (this.pos);
 			CamControls.self.SetTarget (this.pos);
 			if (LocalPlayerMovement.myNextDir != dir) {
-				bool isHorizontal = dir == 0 || dir == 2;
+				bool isHorizontal = dir == RIGHT || dir == LEFT;
 				// A turn is applied only if the queued turn point lies on the axis being
 				// travelled.
 				if (LocalPlayerMovement.changeDirAtIsHorizontal != isHorizontal) { // if both myNextDir and changeDirAt are horizontal or vertical, this change is wrong
 					bool hasPassedChangeDirAt = false;
 					float pAt = this.pos [isHorizontal ? 0 : 1];
-					if (dir == 0 || dir == 1) {
+					if (dir == RIGHT || dir == DOWN) {
 						if (LocalPlayerMovement.changeDirAt < pAt) {
 							hasPassedChangeDirAt = true;
 						}
@@ -391,16 +391,16 @@ public class Player : MonoBehaviour {
 						LocalPlayerMovement.ChangeMyDir (LocalPlayerMovement.myNextDir, to, true, true);
 						
 						switch (dir) {
-							case 0:
+							case RIGHT:
 								this.pos.x += diff;
 								break;
-							case 1:
+							case DOWN:
 								this.pos.y += diff;
 								break;
-							case 2:
+							case LEFT:
 								this.pos.x -= diff;
 								break;
-							case 3:
+							case UP:
 								this.pos.y -= diff;
 								break;
 						}

@@ -209,16 +209,16 @@ public class Socket : MonoBehaviour {
 				bool useCorrectionPos = true;
 				if (player.isMyPlayer) { //correct position of the local player
 					switch (dir) {
-					case 0:
+					case Player.RIGHT:
 						predPos += Vector2.right * correctionAmount;
 						break;
-					case 1:
+					case Player.DOWN:
 						predPos += Vector2.up * correctionAmount;
 						break;
-					case 2:
+					case Player.LEFT:
 						predPos -= Vector2.right * correctionAmount;
 						break;
-					case 3:
+					case Player.UP:
 						predPos -= Vector2.up * correctionAmount;
 						break;
 					}

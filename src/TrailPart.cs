@@ -81,9 +81,9 @@ public class TrailPart {
 			if (parent.Length <= 1) {
 				Player player = parent.player;
 				angle = 0;
-				if (player.dir == 0) angle = 180;
-				else if (player.dir == 1) angle = 90;
-				else if (player.dir == 3) angle = -90;
+				if (player.dir == Player.RIGHT) angle = 180;
+				else if (player.dir == Player.DOWN) angle = 90;
+				else if (player.dir == Player.UP) angle = -90;
 			} else {
 				angle = fallbackAngle;
 			}
