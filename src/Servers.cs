@@ -40,8 +40,8 @@ public class Servers : MonoBehaviour
 			yield break;
 		}
 		servers = serversJson.groups;
-		// The client counts as current when the server requires version 13 or lower.
-		isLatestMobileVersion = serversJson.requiredMobileVersion <= 13;
+		// The client counts as current when the server requires this version or lower.
+		isLatestMobileVersion = serversJson.requiredMobileVersion <= Version.version;
 		print("serversJson parsed");
 		foreach (ServerGroup grp in servers) { // start pinging servers
 			grp.StartPing();

@@ -5,6 +5,6 @@ public class VersionText : MonoBehaviour {
 	void Start(){
 		Text text = this.GetComponent<Text>();
 		// Build number shown on screen.
-		text.text = "build " + 13;
+		text.text = "build " + Version.version;
 	}
 }
