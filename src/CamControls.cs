@@ -83,7 +83,7 @@ public class CamControls : MonoBehaviour {
 		
 		camPos = Util.LerpT(camPos, camTarget, 0.03f);
 		
-		Vector3 nextCamPos = (Vector3) (camPos + shakeForceSum*0.4f);
+		Vector3 nextCamPos = camPos + shakeForceSum*0.4f;
 		// World y points up while game coordinates grow downward, so y is flipped; z -10 keeps the
 		// camera in front of the scene.
 		nextCamPos.y *= -1;

@@ -32,7 +32,7 @@ public class DeadPart {
         // Shortest angular distance between the slice middle and the movement direction, checking
         // both wraparounds.
         float diff = Mathf.Min (
-            diff = Mathf.Abs (dirF - midAngle),
+            Mathf.Abs (dirF - midAngle),
             Mathf.Abs (dirF - (Mathf.PI * 2) - midAngle),
             Mathf.Abs (dirF + (Mathf.PI * 2) - midAngle)
         );

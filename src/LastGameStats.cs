@@ -86,11 +86,11 @@ public class LastGameStats : MonoBehaviour {
 		
 		// Fields are big-endian-style fixed widths read by Util.BytesToInt; the packet needs at
 		// least 18 bytes.
-		blocks = Util.BytesToInt(new byte[]{data[1], data[2], data[3], data[4]});
-		kills = Util.BytesToInt(new byte[]{data[5], data[6]});
-		lbRank = Util.BytesToInt(new byte[]{data[7], data[8]});
-		alive = Util.BytesToInt(new byte[]{data[9], data[10], data[11], data[12]});
-		no1Time = Util.BytesToInt(new byte[]{data[13], data[14], data[15], data[16]});
+		blocks = Util.BytesToInt(data[1], data[2], data[3], data[4]);
+		kills = Util.BytesToInt(data[5], data[6]);
+		lbRank = Util.BytesToInt(data[7], data[8]);
+		alive = Util.BytesToInt(data[9], data[10], data[11], data[12]);
+		no1Time = Util.BytesToInt(data[13], data[14], data[15], data[16]);
 		
 		int KillerType = data[17];
 		

@@ -18,7 +18,7 @@ public class Leaderboard : MonoBehaviour {
 		string name = string.Empty;
 		string score = string.Empty;
 		while(index < data.Length){
-			int pScore = Util.BytesToInt(new byte[]{data[index], data[index+1], data[index+2], data[index+3]});
+			int pScore = Util.BytesToInt(data[index], data[index+1], data[index+2], data[index+3]);
 			byte pSize = data[index+4];
 			string pName = string.Empty;
 			try{

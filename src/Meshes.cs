@@ -16,7 +16,7 @@ public class Meshes : MonoBehaviour {
 	private static Mesh GenerateSquareMesh () {
 		Mesh m = new Mesh ();
 		m.vertices = new Vector3[] { new Vector3 (-0.5f, -0.5f, 0), new Vector3 (0.5f, -0.5f, 0), new Vector3 (0.5f, 0.5f, 0), new Vector3 (-0.5f, 0.5f, 0)};
-		m.uv = new Vector2[] { new Vector3 (0, 0), new Vector3 (0, 1), new Vector3 (1, 1), new Vector3 (1, 0), };
+		m.uv = new Vector2[] { new Vector2 (0, 0), new Vector2 (0, 1), new Vector2 (1, 1), new Vector2 (1, 0), };
 		m.triangles = new int[] { 2, 1, 0,	0, 3, 2 };
 		m.name = "square";
 		return m;
@@ -43,7 +43,7 @@ public class Meshes : MonoBehaviour {
 		for (int i=0; i<detail; i++) {
 			// Angle starts at the top (sin 0, cos 0) and runs clockwise, e.g. i = 8 gives phi =
 			// pi/2, the point (0.5, 0).
-			float phi = (Mathf.PI * 2) * ((float) i / (float) detail);
+			float phi = (Mathf.PI * 2) * ((float) i / detail);
 			verticies[i+1] = new Vector3 (Mathf.Sin (phi) * 0.5f, Mathf.Cos (phi) * 0.5f, 0f);
 			triangles[i*3] = 0;
 			triangles[i*3+1] = i+1;
@@ -71,7 +71,7 @@ public class Meshes : MonoBehaviour {
 		// Setup vertices points
 		verticies[0] = Vector3.zero;
 		for (int i=0; i<detail; i++) {
-			float phi = (Mathf.PI) * (angle / 180f) * ((float) i / ((float) detail - 1));
+			float phi = Mathf.PI * (angle / 180f) * ((float) i / (detail - 1));
 			verticies[i+1] = new Vector3 (Mathf.Sin (phi) * 0.5f, Mathf.Cos (phi) * 0.5f, 0f);
 			// Arc is open, so there is one triangle fewer than points and no wrap back to the
 			// first point.

@@ -24,9 +24,7 @@ public class Minimap : MonoBehaviour {
 		}
 		tex.Apply();
 		
-		int w = 160;
-		int h = 160;
-		img.sprite = Sprite.Create(tex, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
+		img.sprite = Sprite.Create(tex, new Rect(0, 0, 160, 160), new Vector2(0.5f, 0.5f));
 	}
 	public void PlayerPos(Vector2 pos){
 		float mapSize = BlockManager.mapSize;
@@ -50,7 +48,7 @@ public class Minimap : MonoBehaviour {
 				
 				// Bits run in columns of 80 cells, y counted downward from 79. Each cell is a 2x2
 				// texel block in the 160x160 texture.
-				int x = ((int)Mathf.Floor(bitIndex / 80) % 80) + mapOffsetX;
+				int x = (bitIndex / 80 % 80) + mapOffsetX;
 				int y = 79 - (bitIndex % 80);
 				
 				x *= 2;

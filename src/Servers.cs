@@ -19,7 +19,7 @@ public class Servers : MonoBehaviour
 	void Awake() {
 		// Only the first instance survives scene loads; later copies destroy themselves.
 		if (objectExists) {
-			UnityEngine.Object.Destroy(gameObject);
+			Destroy(gameObject);
 		} else {
 			DontDestroyOnLoad(gameObject);
 			objectExists = true; 

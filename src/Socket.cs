@@ -175,15 +175,13 @@ public class Socket : MonoBehaviour {
 	public static bool Send (SendAction action, params SendDataItem[] data) {
 		if (ws != null && ws.ReadyState == WebSocketState.Open) {
 			List<byte> msg = new List<byte>();
-			byte actionByte = (byte)(int)action;
-			msg.Add(actionByte);
+			msg.Add((byte)action);
 			foreach(SendDataItem datum in data) {
 				if (!datum.skip) {
 					msg.AddRange(datum.ToBytes());
 				}
 			}
-			byte[] bytes = msg.ToArray();
-			ws.SendAsync(bytes, null);
+			ws.SendAsync(msg.ToArray(), null);
 			return true;
 		}
 		return false;

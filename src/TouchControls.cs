@@ -29,7 +29,7 @@ public class TouchControls : MonoBehaviour {
 			
 			myTouch.prevPos = touch.position;
 			
-			float diffAngle = Vector2.Angle(diff, UnityEngine.Vector2.up);
+			float diffAngle = Vector2.Angle(diff, Vector2.up);
 			// Converts Vector2.Angle's 0-180 range into a clockwise 0-360 bearing from up.
 			if(diff.x < 0f) diffAngle = 360-diffAngle;
 			maxMag = Mathf.Max(maxMag, diff.magnitude);
