@@ -101,8 +101,8 @@ public class Transition : MonoBehaviour {
                 // This glyph is transparent; it only gives the layout group a size to place the
                 // visible layers inside.
                 text.color = new Color(0f, 0f, 0f, 0f);
-                GameObject[] shadow = new GameObject[4];
-                for (int i = 0; i < shadow.Length; i++) {
+                GameObject[] shadows = new GameObject[4];
+                for (int i = 0; i < shadows.Length; i++) {
                     GameObject shad = new GameObject("shadow");
                     shad.transform.parent = charObj.transform;
                     RectTransform rect = shad.AddComponent<RectTransform>();
@@ -119,21 +119,21 @@ public class Transition : MonoBehaviour {
                     shadowText.fontSize = 20;
                     shadowText.color = Colors.green2.darker.color;
                     shad.SetActive(false);
-                    shadow[i] = shad;
+                    shadows[i] = shad;
                 }
-                GameObject joe = new GameObject("front");
-                joe.transform.parent = charObj.transform;
-                RectTransform front = joe.AddComponent<RectTransform>();
+                GameObject frontObj = new GameObject("front");
+                frontObj.transform.parent = charObj.transform;
+                RectTransform front = frontObj.AddComponent<RectTransform>();
                 front.anchorMin = Vector2.zero;
                 front.anchorMax = Vector2.one;
                 front.anchoredPosition3D = new Vector2(0.8f, -0.8f);
                 front.sizeDelta = Vector2.zero;
-                Text text1 = joe.AddComponent<Text>();
-                text1.text = c.ToString();
-                text1.font = Materials.self.arial;
-                text1.alignment = TextAnchor.MiddleCenter;
-                text1.fontSize = 20;
-                text1.color = Color.white;
+                Text frontText = frontObj.AddComponent<Text>();
+                frontText.text = c.ToString();
+                frontText.font = Materials.self.arial;
+                frontText.alignment = TextAnchor.MiddleCenter;
+                frontText.fontSize = 20;
+                frontText.color = Color.white;
                 GameObject mask = new GameObject("charclip");
                 mask.transform.parent = charObj.transform;
                 RectTransform maskTransform = mask.AddComponent<RectTransform>();
@@ -145,7 +145,7 @@ public class Transition : MonoBehaviour {
                 Image image = mask.AddComponent<Image>();
                 Material mat = new Material(Materials.self.transitionTextClip);
                 image.material = mat;
-                transitionChars.Add(new TransitionChar(mat, front, shadow));
+                transitionChars.Add(new TransitionChar(mat, front, shadows));
             }
             textObj.SetActive(false);
         }
@@ -213,8 +213,8 @@ public class Transition : MonoBehaviour {
             if (hasText && direction == 1 && timer >= TITLE_DURATION + 1f && prevTimer < TITLE_DURATION + 1f) {
                 direction = -1;
                 timer = 1.3f;
-                foreach (TransitionChar charz in transitionChars) {
-                    charz.Reverse();
+                foreach (TransitionChar transitionChar in transitionChars) {
+                    transitionChar.Reverse();
                 }
             }
             prevTimer = timer;
@@ -224,13 +224,13 @@ public class Transition : MonoBehaviour {
             } else {
                 float t = timer;
 
-                float titleHeight;
+                float closeProgress;
                 if (t < 0.5) {
-                    titleHeight = t * 2f;
-                    titleHeight = Ease.In(titleHeight);
-                    SetHeight(top, Mathf.Lerp(1f + SHADOW_OFFSET, 0.5f, titleHeight), 1f);
-                    SetHeight(bottom, 0f, Mathf.Lerp(0f, 0.5f, titleHeight));
-                    SetHeight(shadow, Mathf.Lerp(1f, 0.5f - SHADOW_OFFSET, titleHeight), 1f);
+                    closeProgress = t * 2f;
+                    closeProgress = Ease.In(closeProgress);
+                    SetHeight(top, Mathf.Lerp(1f + SHADOW_OFFSET, 0.5f, closeProgress), 1f);
+                    SetHeight(bottom, 0f, Mathf.Lerp(0f, 0.5f, closeProgress));
+                    SetHeight(shadow, Mathf.Lerp(1f, 0.5f - SHADOW_OFFSET, closeProgress), 1f);
                 } else if (t < 1f) {
                     float prog = t * 2f - 1f;
                     prog = Ease.Out(prog);
@@ -254,8 +254,8 @@ public class Transition : MonoBehaviour {
                 }
             }
 
-            foreach (TransitionChar charz in transitionChars) {
-                charz.Update();
+            foreach (TransitionChar transitionChar in transitionChars) {
+                transitionChar.Update();
             }
         }
 	}
@@ -294,12 +294,12 @@ public class TransitionChar {
             }
             // The clip reveal finishes at timer 2/3, while the slide and shadows cover timer 1/3
             // to 1.
-            float clampy = Mathf.Clamp01(timer * 1.5f);
-            float posy = Mathf.Clamp01(timer * 1.5f - 0.5f);
-            mat.SetFloat(Materials.self.progressId, clampy);
-            front.anchoredPosition3D = new Vector2(-0.8f, 0.8f) * (posy * 2f - 1f);
+            float clipProgress = Mathf.Clamp01(timer * 1.5f);
+            float slideProgress = Mathf.Clamp01(timer * 1.5f - 0.5f);
+            mat.SetFloat(Materials.self.progressId, clipProgress);
+            front.anchoredPosition3D = new Vector2(-0.8f, 0.8f) * (slideProgress * 2f - 1f);
             for (int i = 0; i < shadow.Length; i++) {
-                bool active = i < posy * (shadow.Length + 1);
+                bool active = i < slideProgress * (shadow.Length + 1);
                 shadow[i].SetActive(active);
             }
         }
