@@ -6,8 +6,8 @@ public class HitLine : MonoBehaviour {
 	float timer = 0;
 	
 	Transform text;
-	TextMesh tMesh1;
-	TextMesh tMesh2;
+	TextMesh pointsMesh;
+	TextMesh pointsShadowMesh;
 	
 	public static void Create(Vector2 pos, Color circleColor, ColorGroup pointsColor){
 		GameObject go = new GameObject("HitLine");
@@ -27,7 +27,7 @@ public class HitLine : MonoBehaviour {
 		pointsTextGo.transform.parent = go.transform;
 		
 		TextMesh textMesh = pointsTextGo.AddComponent<TextMesh>();
-		hitLine.tMesh1 = textMesh;
+		hitLine.pointsMesh = textMesh;
 		textMesh.characterSize = 0.3f;
 		textMesh.anchor = TextAnchor.LowerCenter;
 		textMesh.fontSize = 30;
@@ -41,7 +41,7 @@ public class HitLine : MonoBehaviour {
 		shadow.transform.localScale = Vector3.one;
 		shadow.transform.localPosition = new Vector3(0.042f, -0.036f, 0.1f);
 		TextMesh shadowMesh = shadow.GetComponent<TextMesh>();
-		hitLine.tMesh2 = shadowMesh;
+		hitLine.pointsShadowMesh = shadowMesh;
 		shadowMesh.color = pointsColor.darker.color;
 		
 		
@@ -92,13 +92,13 @@ public class HitLine : MonoBehaviour {
 		mat.SetFloat(Materials.self.progressId, t / 2);
 		
 		
-		Color c1 = tMesh1.color;
-		Color c2 = tMesh2.color;
+		Color c1 = pointsMesh.color;
+		Color c2 = pointsShadowMesh.color;
 		
 		c1.a = alpha;
 		c2.a = alpha;
 		
-		tMesh1.color = c1;
-		tMesh2.color = c2;
+		pointsMesh.color = c1;
+		pointsShadowMesh.color = c2;
 	}
 }

@@ -6,10 +6,10 @@ using UnityEngine;
 /// </summary>
 public class TrailPart {
 	
-	public GameObject obj1;
-	public GameObject obj2;
-	public GameObject obj1Shadow;
-	public GameObject obj2Shadow;
+	public GameObject cornerObj;
+	public GameObject lineObj;
+	public GameObject cornerShadowObj;
+	public GameObject lineShadowObj;
 	private Trail parent;
 	private float fallbackAngle;
 	public Vector2 startPos {
@@ -30,7 +30,7 @@ public class TrailPart {
 		this.endPos = endPos;
 		this.parent = parent;
 		this.fallbackAngle = fallbackAngle;
-		obj1 = CreateObj("trailCorner", Meshes.halfCircleMesh, lineMat);
+		cornerObj = CreateObj("trailCorner", Meshes.halfCircleMesh, lineMat);
 		Vector3 pos = startPos;
 		pos.z = -1.5f;
 		// World y points up while trail coordinates grow downward, so y is flipped.
@@ -38,21 +38,21 @@ public class TrailPart {
 		Vector3 scale = Vector3.one * 0.6f;
 		// The line copy is offset by (-0.1, 0.1) and sits 0.05 in front of its shadow so the
 		// shadow shows down and to the right.
-		obj1.transform.position = pos + new Vector3(-0.1f, 0.1f, -0.05f);
-		obj1.transform.localScale = scale;
-		obj1Shadow = CreateObj("trailCornerShadow", Meshes.halfCircleMesh, shadowMat);
-		obj1Shadow.transform.position = pos;
-		obj1Shadow.transform.localScale = scale;
-		obj2 = CreateObj("trailLine", Meshes.squareMesh, lineMat);
-		obj2Shadow = CreateObj("trailLineShadow", Meshes.squareMesh, shadowMat);
+		cornerObj.transform.position = pos + new Vector3(-0.1f, 0.1f, -0.05f);
+		cornerObj.transform.localScale = scale;
+		cornerShadowObj = CreateObj("trailCornerShadow", Meshes.halfCircleMesh, shadowMat);
+		cornerShadowObj.transform.position = pos;
+		cornerShadowObj.transform.localScale = scale;
+		lineObj = CreateObj("trailLine", Meshes.squareMesh, lineMat);
+		lineShadowObj = CreateObj("trailLineShadow", Meshes.squareMesh, shadowMat);
 		SetLineTransform();
 	}
 
 	public void Remove() { // removes this trailpart's objects
-		GameObject.Destroy(obj1);
-		GameObject.Destroy(obj1Shadow);
-		GameObject.Destroy(obj2);
-		GameObject.Destroy(obj2Shadow);
+		GameObject.Destroy(cornerObj);
+		GameObject.Destroy(cornerShadowObj);
+		GameObject.Destroy(lineObj);
+		GameObject.Destroy(lineShadowObj);
 	}
 
 	public void SetEndPos(Vector2 endPos) {
@@ -93,19 +93,19 @@ public class TrailPart {
 		Vector3 pos = mid;
 		pos.z = -1.5f;
 		pos.y *= -1;
-		obj2.transform.position = pos + new Vector3(-0.1f, 0.1f, -0.05f);
-		obj2Shadow.transform.position = pos;
+		lineObj.transform.position = pos + new Vector3(-0.1f, 0.1f, -0.05f);
+		lineShadowObj.transform.position = pos;
 		// x scale is the segment length, 0.6 is the line width, matching the corner scale.
-		obj2.transform.localScale = obj2Shadow.transform.localScale = sclVector;
-		obj2.transform.rotation = obj2Shadow.transform.rotation = rot;
-		obj1.transform.rotation = obj1Shadow.transform.rotation = rot;
+		lineObj.transform.localScale = lineShadowObj.transform.localScale = sclVector;
+		lineObj.transform.rotation = lineShadowObj.transform.rotation = rot;
+		cornerObj.transform.rotation = cornerShadowObj.transform.rotation = rot;
 	}
 
 	public void SetMaterials(Material lineMat, Material shadowMat) {
-		obj1.GetComponent<MeshRenderer>().material = lineMat;
-		obj2.GetComponent<MeshRenderer>().material = lineMat;
-		obj1Shadow.GetComponent<MeshRenderer>().material = shadowMat;
-		obj2Shadow.GetComponent<MeshRenderer>().material = shadowMat;
+		cornerObj.GetComponent<MeshRenderer>().material = lineMat;
+		lineObj.GetComponent<MeshRenderer>().material = lineMat;
+		cornerShadowObj.GetComponent<MeshRenderer>().material = shadowMat;
+		lineShadowObj.GetComponent<MeshRenderer>().material = shadowMat;
 	}
 
 	// private functions
