@@ -60,7 +60,7 @@ public class BlockManager : MonoBehaviour {
 	/// <summary>
 	/// Destroys the blocks farther from pos than the camera can show.
 	/// </summary>
-	public static void Removeblocksoutsideviewport(Vector2 pos){
+	public static void RemoveBlocksOutsideViewport(Vector2 pos){
 		Camera cam = CamControls.self.GetComponent<Camera>();
 		float halfHeight = cam.orthographicSize + 1;
 		float halfWidth = cam.orthographicSize * cam.pixelWidth / cam.pixelHeight + 1;

@@ -92,10 +92,10 @@ public class LastGameStats : MonoBehaviour {
 		alive = Util.BytesToInt(data[9], data[10], data[11], data[12]);
 		no1Time = Util.BytesToInt(data[13], data[14], data[15], data[16]);
 		
-		int KillerType = data[17];
+		int killerType = data[17];
 		
 		killer = string.Empty;
-		switch(KillerType){
+		switch(killerType){
 			case 1:{
 				// Type 1 carries the killer's UTF-8 name in the rest of the packet. Unknown types
 				// leave killer empty, hiding that stat.

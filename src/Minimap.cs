@@ -36,9 +36,9 @@ public class Minimap : MonoBehaviour {
 	
 	public void ParseData(byte[] data){
 		// data[1] selects which 80-column band is written; each band is offset 20 map columns.
-		int mapSize = data[1];
+		int band = data[1];
 		
-		int mapOffsetX = mapSize*20;
+		int mapOffsetX = band*20;
 		
 		for(int i = 2; i < data.Length; i++){
 			for(int j = 0; j < 8; j++){

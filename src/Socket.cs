@@ -250,7 +250,7 @@ public class Socket : MonoBehaviour {
 					}
 					player.serverPos = predPos;
 					player.serverDir = dir;
-					BlockManager.Removeblocksoutsideviewport (player.pos);
+					BlockManager.RemoveBlocksOutsideViewport (player.pos);
 				} else {
 					player.dir = dir;
 				}

@@ -25,7 +25,7 @@ public class TouchControls : MonoBehaviour {
 			
 			// Normalizes movement to a 326-dpi reference, so the 30-unit swipe threshold is about
 			// the same physical distance on any screen.
-			Vector2 diff = nt(touch.position - myTouch.prevPos);
+			Vector2 diff = ScaleToReferenceDpi(touch.position - myTouch.prevPos);
 			
 			myTouch.prevPos = touch.position;
 			
@@ -67,7 +67,7 @@ public class TouchControls : MonoBehaviour {
 		}
 	}
 	
-	public static Vector2 nt(Vector2 x){
+	public static Vector2 ScaleToReferenceDpi(Vector2 x){
 		return x / dpi * 326;
 	}
 	

@@ -124,12 +124,12 @@ public class Util {
         float minutes = Mathf.Floor((seconds - hours * 3600f) / 60f);
         seconds = seconds - hours * 3600f - minutes * 60f;
         if (hours <= 0f) {
-            string str = (seconds == 1f) ? string.Empty : "s";
+            string secondsSuffix = (seconds == 1f) ? string.Empty : "s";
             if (minutes <= 0f) {
-                return "" + seconds + " second" + str;
+                return "" + seconds + " second" + secondsSuffix;
             } else {
-                string minz = (minutes == 1f) ? string.Empty : "s";
-                return "" + minutes + " minute" + minz + " and " + seconds + " second" + str;
+                string minutesSuffix = (minutes == 1f) ? string.Empty : "s";
+                return "" + minutes + " minute" + minutesSuffix + " and " + seconds + " second" + secondsSuffix;
             }
         } else {
             string strhour = hours.ToString(), strmin = minutes.ToString(), strsec = seconds.ToString();
