@@ -36,6 +36,6 @@ public class Score : MonoBehaviour {
 			rank = totalPlayers;
 		}
 		
-		text.text = "Kills: <size="+14+">"+kills+"</size>\nBlocks captured: <size="+14+">"+renderedBlocks+"</size>\nScore: <size="+16+">"+renderedScore+"</size>\nYour rank: <size="+14+">"+rank+"</size> of <size="+14+">"+totalPlayers+"</size>";
+		text.text = "Kills: <size=14>"+kills+"</size>\nBlocks captured: <size=14>"+renderedBlocks+"</size>\nScore: <size=16>"+renderedScore+"</size>\nYour rank: <size=14>"+rank+"</size> of <size=14>"+totalPlayers+"</size>";
 	}
 }

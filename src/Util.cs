@@ -53,12 +53,12 @@ public class Util {
 	/// </summary>
 	public static int BytesToInt (params byte[] bytes) {
 		int total = 0;
-		int l = 0; //amount to shift
+		int shift = 0;
 		for (int i = bytes.Length - 1; i >= 0; i--) {
 			byte b = bytes[i];
-			var newSum = (b & 0xFF) << l;
+			var newSum = (b & 0xFF) << shift;
 			total |= newSum;
-			l += 8;
+			shift += 8;
 		}
 		return total;
 	}
