@@ -42,7 +42,6 @@ public class OldTrail
 	/// timer goes from 0 upward; at speed 2 the fade ends after about half a second.
 	/// </summary>
 	public bool DoTimer() { // increments the timer, returns true if the trail should be removed entirely
-		if (lineMat == null) return true; // removed by RevertRemove, its materials destroyed
 		timer += Time.deltaTime * speed;
 		lineMat.SetFloat(Materials.self.lineHideId, timer);
 		shadowMat.SetFloat(Materials.self.lineHideId, timer);

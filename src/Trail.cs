@@ -111,6 +111,7 @@ public class Trail : MonoBehaviour
 				oldTrail.Remove();
 			}
 		}
+		oldTrails.RemoveAll(oldTrail => oldTrail.causedByUncertainDeath); // destroyed above
 	}
 
 	public void SetCorners(Vector2[] corners, bool animate = true) { // replaces this trails corners with the supplied 'corners'
