@@ -1,5 +1,6 @@
 // One short test a job (J1 to J16), through the scenes as the host builds them.
 using System.Linq;
+using System.Reflection;
 using galvaro.servers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -253,10 +254,12 @@ public class JobTests {
 		Join();
 		Sent(4);
 		AvgPing.thisServerAvgPing = 10;
-		Until(() => AvgPing.thisServerAvgPing < 10, "a PONG");
-		Assert.InRange(AvgPing.thisServerAvgPing, 8f, 8.1f);
+		Until(() => AvgPing.thisServerAvgPing != 10, "a PONG");
+		float sentAt = (float)typeof(AvgPing).GetField("lastPingTime", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AvgPing.self);
+		Assert.Equal(Mathf.Lerp(10f, Time.time - sentAt, 0.2f), AvgPing.thisServerAvgPing, 4);
+		AvgPing.thisServerAvgPing = 10;
 		Frames(1.05f);
-		Until(() => Count(7) >= 2, "two PINGs");
+		Until(() => Count(7) >= 2 && AvgPing.thisServerAvgPing != 10, "a second PONG");
 		AvgPing.thisServerAvgPing = 1;
 		Receive(2, 1, 44, 1, 44, 0, 0, 0);
 		Assert.InRange(Me.serverPos.x, 302.4f, 303f);
